@@ -67,6 +67,7 @@ namespace CashierService
             {
                 PrintDocument pd = new PrintDocument();
                 pd.PrinterSettings.PrinterName = ConfigurationManager.AppSettings["Printer"];
+                pd.PrintPage += new PrintPageEventHandler(PrintHandler);
                 pd.Print();
 
                 return new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent("Cashier Opened") };
