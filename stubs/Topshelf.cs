@@ -10,14 +10,6 @@ namespace Topshelf
         {
             var host = new HostConfigurator();
             configure(host);
-            var args = Environment.GetCommandLineArgs();
-            if (args.Length > 1)
-            {
-                Console.WriteLine(string.Format("'{0}' needs Windows's service manager, not here: {1} ({2}: {3}) as {4} is untouched.",
-                    args[1], host.ServiceName, host.DisplayName, host.Description, host.Account));
-                return;
-            }
-
             host.Start();
             Console.WriteLine(string.Format("The {0} service is now running, press Control+C to exit.", host.DisplayName));
             var stopping = new ManualResetEvent(false);
@@ -33,7 +25,7 @@ namespace Topshelf
 
     public class HostConfigurator
     {
-        internal string ServiceName, DisplayName, Description, Account;
+        internal string ServiceName, DisplayName;
         internal Action Start, Stop;
 
         public void Service<T>(Action<ServiceConfigurator<T>> configure)
@@ -45,8 +37,8 @@ namespace Topshelf
             Stop = () => service.Stop(instance);
         }
 
-        public void RunAsLocalSystem() => Account = "LocalSystem";
-        public void SetDescription(string description) => Description = description;
+        public void RunAsLocalSystem() { }
+        public void SetDescription(string description) { }
         public void SetDisplayName(string displayName) => DisplayName = displayName;
         public void SetServiceName(string serviceName) => ServiceName = serviceName;
     }
