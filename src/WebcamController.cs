@@ -65,10 +65,12 @@ namespace CashierService
         {
             try
             {
-                PrintDocument pd = new PrintDocument();
-                pd.PrinterSettings.PrinterName = ConfigurationManager.AppSettings["Printer"];
-                pd.PrintPage += new PrintPageEventHandler(PrintHandler);
-                pd.Print();
+                using (PrintDocument pd = new PrintDocument())
+                {
+                    pd.PrinterSettings.PrinterName = ConfigurationManager.AppSettings["Printer"];
+                    pd.PrintPage += new PrintPageEventHandler(PrintHandler);
+                    pd.Print();
+                }
 
                 return new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent("Cashier Opened") };
             }
@@ -80,10 +82,12 @@ namespace CashierService
 
         private void PrintHandler(object sender, PrintPageEventArgs ppeArgs)
         {
-            Font printFont = new Font("Verdana", 12);
-
-            ppeArgs.Graphics.DrawString("Your string to print",
-                printFont, Brushes.Black, 0, 0, new StringFormat());
+            using (Font printFont = new Font("Verdana", 12))
+            using (StringFormat format = new StringFormat())
+            {
+                ppeArgs.Graphics.DrawString("Your string to print",
+                    printFont, Brushes.Black, 0, 0, format);
+            }
         }
 
     }
