@@ -20,7 +20,7 @@ namespace CashierService
             );
 
             /* Web Cross Origin */
-            var tokenCorsPolicy = new CorsPolicy
+            var corsPolicy = new CorsPolicy
             {
                 AllowAnyOrigin = true,
                 AllowAnyHeader = true,
@@ -30,7 +30,7 @@ namespace CashierService
             {
                 PolicyProvider = new CorsPolicyProvider()
                 {
-                    PolicyResolver = request => Task.FromResult(tokenCorsPolicy)
+                    PolicyResolver = request => Task.FromResult(corsPolicy)
                 }
             };
             app.UseCors(options);
