@@ -24,8 +24,8 @@ namespace CashierService
                 bool isFound = false;
                 var printer = ConfigurationManager.AppSettings["Printer"];
 
-                StringBuilder _html = new StringBuilder();
-                _html.AppendLine("<ul><h2>Installed Printers List:</h2></ul>");
+                StringBuilder html = new StringBuilder();
+                html.AppendLine("<ul><h2>Installed Printers List:</h2></ul>");
 
                 foreach (String printerName in PrinterSettings.InstalledPrinters)
                 {
@@ -34,21 +34,21 @@ namespace CashierService
                         isFound = true;
                     }
 
-                    _html.AppendLine(string.Format("<li>{0}</li>", printerName));
+                    html.AppendLine(string.Format("<li>{0}</li>", printerName));
                 }
                 
-                _html.AppendLine("");
+                html.AppendLine("");
                 if (isFound)
                 {
-                    _html.AppendLine(string.Format("<h3 style=\"color: green;\">Printer {0} Found</h3>", printer));
+                    html.AppendLine(string.Format("<h3 style=\"color: green;\">Printer {0} Found</h3>", printer));
                 }
                 else
                 {
-                    _html.AppendLine(string.Format("<h3 style=\"color: red;\">Error: Printer {0} Not Found!</h3>", printer));
+                    html.AppendLine(string.Format("<h3 style=\"color: red;\">Error: Printer {0} Not Found!</h3>", printer));
                 }
 
                 HttpResponseMessage result = new HttpResponseMessage();
-                result.Content = new StringContent(_html.ToString());
+                result.Content = new StringContent(html.ToString());
                 result.Content.Headers.ContentType = new MediaTypeHeaderValue("text/html");
                 return result;
             }
